@@ -8,7 +8,6 @@ using System.Web;
 using System.Web.Mvc;
 using DALBERA.Models;
 using PostgreSqlController.Postgresql;
-using SupergeoUtility.DataBases;
 using SupergeoUtility.LOG;
 using SupergeoUtility.Utility;
 using Newtonsoft.Json;
@@ -59,9 +58,12 @@ namespace DALBERA.Controllers
             else
             {
                 NormalTextLog.Normal("目前登入者帳號是：" + (Session["CURRENTUSERID"] as string));
-                IPAddress ipAddress = System.Net.Dns.GetHostAddresses((string)Session["UDPIP"]).FirstOrDefault();
-                IPEndPoint iPEndPoint = new IPEndPoint(ipAddress, Convert.ToInt32(Session["UDPPORT"]));
-                UDPWebSocket.addToClientPoints((string)Session["CURRENTUSERID"], iPEndPoint);
+                if (Session["UDPIP"] != null)
+                {
+                    IPAddress ipAddress = System.Net.Dns.GetHostAddresses((string)Session["UDPIP"]).FirstOrDefault();
+                    IPEndPoint iPEndPoint = new IPEndPoint(ipAddress, Convert.ToInt32(Session["UDPPORT"]));
+                    UDPWebSocket.addToClientPoints((string)Session["CURRENTUSERID"], iPEndPoint);
+                }
                 FeederAllocation fa = new FeederAllocation();
                 fa.Method = Method;
                 fa.Value = Value;

@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using System.Web.Mvc;
-using SupergeoUtility;
+using LOG = SupergeoUtility.LOG;
 using Newtonsoft.Json;
 
 namespace DALBERA.Controllers

@@ -419,7 +419,7 @@ namespace DALBERA.Controllers
                         //撈configdi配置與realdi即時撈到UniKey符合的資料
                         //條件為begindi到nextdi
                         var configdi = from a in _db.Configdi
-                                       join b in _db.Realdi on a.unikey equals b.unikey
+                                       join b in _db.Realdi on a.unikey equals (int?)b.unikey
                                        where a.unikey >= q.begindi && a.unikey <= q.nextdi
                                        select new
                                        {
@@ -452,7 +452,7 @@ namespace DALBERA.Controllers
                         //撈configai配置與realai即時撈到UniKey符合的資料
                         //條件為beginai到nextai
                         var configai = from a in _db.Configai
-                                       join b in _db.Realai on a.unikey equals b.unikey
+                                       join b in _db.Realai on a.unikey equals (int?)b.unikey
                                        where a.unikey >= q.beginai && a.unikey <= q.nextai
                                        select new
                                        {
@@ -481,7 +481,7 @@ namespace DALBERA.Controllers
                     {
                         //撈數位類
                         var configdi = from a in _db.Configdi
-                                       join b in _db.Realdi on a.unikey equals b.unikey
+                                       join b in _db.Realdi on a.unikey equals (int?)b.unikey
                                        where a.unikey >= q.begindi && a.unikey <= q.nextdi
                                        select new
                                        {
@@ -507,7 +507,7 @@ namespace DALBERA.Controllers
                         }
                         //撈類比類
                         var configai = from a in _db.Configai
-                                       join b in _db.Realai on a.unikey equals b.unikey
+                                       join b in _db.Realai on a.unikey equals (int?)b.unikey
                                        where a.unikey >= q.beginai && a.unikey <= q.nextai
                                        select new
                                        {

@@ -3,7 +3,6 @@ using PostgreSqlController.Postgresql;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using SupergeoUtility.DataBases;
 using SupergeoUtility.LOG;
 using SupergeoUtility.Utility;
 using MySql.Data.MySqlClient;

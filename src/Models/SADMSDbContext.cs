@@ -1,5 +1,6 @@
 using System.Data.Entity;
 using System.ComponentModel.DataAnnotations.Schema;
+using DALBERA.Models.Table;
 
 namespace DALBERA.Models
 {
@@ -19,7 +20,7 @@ namespace DALBERA.Models
         public virtual DbSet<Grouplist> Grouplist { get; set; }
         public virtual DbSet<Groupright> Groupright { get; set; }
         public virtual DbSet<Userlog> Userlog { get; set; }
-        public virtual DbSet<Castinfo_ftu> Castinfo_ftu { get; set; }
+        public virtual DbSet<CastInfo_FTU> Castinfo_ftu { get; set; }
         public virtual DbSet<Configdi> Configdi { get; set; }
         public virtual DbSet<Configai> Configai { get; set; }
         public virtual DbSet<Realdi> Realdi { get; set; }
