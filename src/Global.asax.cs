@@ -18,6 +18,11 @@ namespace DALBERA
                 name: "Default",
                 url: "{controller}/{action}/{id}",
                 defaults: new { controller = "Home", action = "Index", id = UrlParameter.Optional });
+
+            UDPWS = new UDPWebSocket();
+            NH = new NpgsqlHandler();
+            NH.Message = NH.SendToAll;
+            NH.Listen();
         }
     }
 }

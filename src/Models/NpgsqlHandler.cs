@@ -22,7 +22,7 @@ namespace DALBERA.Models
         public async void Listen()
         {
             string notification = "ftlalertgruopinfonotification";
-            string connString = "User ID=postgres;Password=<password>;Host=10.1.1.2;CommandTimeout=0;Port=5432;Database=ADMS2;Timeout=0;MAX Pool Size=2000;MIN Pool Size=30";
+            string connString = System.Configuration.ConfigurationManager.AppSettings["PGSQLConnection"];
 
             try
             {
