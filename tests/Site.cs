@@ -46,3 +46,25 @@ public static class Site
 
     public static void Sql(string sql) => Scalar(sql);
 }
+
+// Loads a test data file of tests/data once: .sql into PostgreSQL, -maria.sql into MariaDB.
+public static class TestData
+{
+    static readonly HashSet<string> Loaded = new HashSet<string>();
+
+    public static void Load(string name)
+    {
+        lock (Loaded)
+        {
+            if (!Loaded.Add(name)) return;
+            string sql = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", name));
+            if (name.EndsWith("-maria.sql"))
+            {
+                using var cn = new MySql.Data.MySqlClient.MySqlConnection("Server=127.0.0.1;Uid=dalbera;Pwd=dalbera;SslMode=None");
+                cn.Open();
+                new MySql.Data.MySqlClient.MySqlCommand(sql, cn).ExecuteNonQuery();
+            }
+            else Site.Sql(sql);
+        }
+    }
+}

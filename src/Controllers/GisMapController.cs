@@ -861,7 +861,7 @@ namespace DALBERA.Controllers
                     {
                         //條件爲相同類別
                         string[] _SWT_UFID = FSC114Table.Rows.Cast<DataRow>().Where(r => r["OWNERFSC"].ToString() == dr["FSC"].ToString()).Select(r => r["OWNERUFID"].ToString()).ToArray();
-                        _FSC114_SWT.Add("(select " + dr["FSC"].ToString() + "as FSC,UFID,TPCLID from " + dr["TABLENAME"].ToString() + " where UFID in(" + string.Join(",", _SWT_UFID) + "))");
+                        _FSC114_SWT.Add("(select " + dr["FSC"].ToString() + " as FSC,UFID,TPCLID from " + dr["TABLENAME"].ToString() + " where UFID in(" + string.Join(",", _SWT_UFID) + "))");
                     }
 
                     //查詢該類別為斷路器且具有TPCLID者
