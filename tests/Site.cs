@@ -30,6 +30,23 @@ public static class Site
         return JsonDocument.Parse(await r.Content.ReadAsStringAsync()).RootElement;
     }
 
+    public static async Task<JsonElement> Send(HttpClient c, string method, string path, Dictionary<string, string> form = null)
+    {
+        var r = await c.SendAsync(new HttpRequestMessage(new HttpMethod(method), path) { Content = new FormUrlEncodedContent(form ?? new Dictionary<string, string>()) });
+        return JsonDocument.Parse(await r.Content.ReadAsStringAsync()).RootElement;
+    }
+
+    public static Dictionary<string, string> Form(params string[] kv) =>
+        Enumerable.Range(0, kv.Length / 2).ToDictionary(i => kv[2 * i], i => kv[2 * i + 1]);
+
+    // The cells of the first sheet of an xlsx download, row by row.
+    public static async Task<List<List<string>>> Xlsx(HttpClient c, string path)
+    {
+        var bytes = await c.GetByteArrayAsync(path);
+        using var wb = new ClosedXML.Excel.XLWorkbook(new MemoryStream(bytes));
+        return wb.Worksheet(1).RowsUsed().Select(r => r.Cells(1, r.LastCellUsed().Address.ColumnNumber).Select(x => x.GetFormattedString()).ToList()).ToList();
+    }
+
     public static async Task<JsonElement> GetJson(HttpClient c, string path)
     {
         return JsonDocument.Parse(await c.GetStringAsync(path)).RootElement;

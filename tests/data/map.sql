@@ -26,8 +26,8 @@ DELETE FROM alertlist WHERE alert_sname LIKE 'map-%';
 INSERT INTO alertlist (alert_time, alert_key, alert_sname, alert_level, alert_status, alert_coor) VALUES
   (now(), 1, 'map-alert', '1', true, 'C1234'), (now(), 2, 'map-nocoor', '1', true, ''), (now(), 3, 'map-off', '1', false, 'C1234');
 DELETE FROM filterlist WHERE filter_sname LIKE 'map-%';
-INSERT INTO filterlist (filter_time, filter_key, filter_sname, filter_level, filter_logic, filter_status, filter_coor) VALUES
-  (now(), 4, 'map-filter', '1', 1, true, 'C1234');
+INSERT INTO filterlist (filter_time, filter_key, filter_sname, filter_ename, filter_level, filter_logic, filter_status, filter_coor) VALUES
+  (now(), 4, 'map-filter', 'C1234', '1', 1, true, 'C1234');
 -- Loads: breaker feeder CD34, FTU switches F0001/F0002 (feeder line), CB CD34 and FTU F0003 (CHANGEINFO).
 DELETE FROM castinfo_feed WHERE nickname = 'CD34';
 INSERT INTO castinfo_feed VALUES ('CD34', 'CD34 饋線');
