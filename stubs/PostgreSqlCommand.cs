@@ -11,7 +11,7 @@ namespace PostgreSqlController.Postgresql
             CommandBody = commandBody;
         }
 
-        public string CommandBody { get; set; }
+        public string CommandBody { get; }
 
         public Dictionary<string, object> Parameters { get; } = new Dictionary<string, object>();
 

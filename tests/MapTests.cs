@@ -9,9 +9,6 @@ public class MapTests
 {
     public MapTests() { TestData.Load("map.sql"); TestData.Load("map-maria.sql"); }
 
-    static Dictionary<string, string> F(params string[] kv) =>
-        Enumerable.Range(0, kv.Length / 2).ToDictionary(i => kv[2 * i], i => kv[2 * i + 1]);
-
     static async Task<JsonElement> Ok(System.Net.Http.HttpClient c, string action, Dictionary<string, string> form = null)
     {
         var r = await Site.PostJson(c, "/GisMap/" + action, form);
@@ -51,22 +48,22 @@ public class MapTests
     public async Task FeederPositioningAndQuery()
     {
         var c = Site.Client();
-        var r = await Site.PostJson(c, "/GisMap/PositioningUsingFeeder", F("FeederID", "AB12"));
+        var r = await Site.PostJson(c, "/GisMap/PositioningUsingFeeder", Site.Form("FeederID", "AB12"));
         Assert.Equal("S-AB", r.GetProperty("ProcessMessage").GetString());
-        Assert.Equal("No FeederID", await Fails(c, "PositioningUsingFeeder", F("FeederID", "ZZ99")));
+        Assert.Equal("No FeederID", await Fails(c, "PositioningUsingFeeder", Site.Form("FeederID", "ZZ99")));
 
-        var pieces = (await Ok(c, "ExecuteFeederQuery", F("FeederID", "AB12", "FSC", "901"))).EnumerateArray()
+        var pieces = (await Ok(c, "ExecuteFeederQuery", Site.Form("FeederID", "AB12", "FSC", "901"))).EnumerateArray()
             .Select(x => JsonDocument.Parse(x.GetString()).RootElement).ToList();
         Assert.Equal(new[] { 1, 2 }, pieces.Select(p => p.GetProperty("iEquipmentSerial").GetInt32()).OrderBy(i => i));
         Assert.All(pieces, p => Assert.Equal("AB12", p.GetProperty("FeederID").GetString()));
-        Assert.Equal("饋線編號錯誤", await Fails(c, "ExecuteFeederQuery", F("FeederID", "ZZ99", "FSC", "901")));
+        Assert.Equal("饋線編號錯誤", await Fails(c, "ExecuteFeederQuery", Site.Form("FeederID", "ZZ99", "FSC", "901")));
     }
 
     [Fact]
     public async Task InfoWindowOfOwnerWithLiveReadingsAndOfOtherOwner()
     {
         var c = Site.Client();
-        var sw1 = JsonDocument.Parse((await Ok(c, "GetGroupedInfoWindowData", F("Json2DIntArray", "[[901,1],[901,2]]")))[0].GetString()).RootElement;
+        var sw1 = JsonDocument.Parse((await Ok(c, "GetGroupedInfoWindowData", Site.Form("Json2DIntArray", "[[901,1],[901,2]]")))[0].GetString()).RootElement;
         Assert.Equal("開關", sw1.GetProperty("EquipmentClassName").GetString());
         Assert.Equal("AB12", sw1.GetProperty("FeederID").GetString());
         Assert.Equal(300000, sw1.GetProperty("X").GetDouble());
@@ -76,7 +73,7 @@ public class MapTests
         var live = sw1.GetProperty("RealtimeDataTable").EnumerateArray().ToDictionary(x => x.GetProperty("unikey").GetInt32(), x => x.GetProperty("datavalue").GetString());
         Assert.Equal(new Dictionary<int, string> { [100] = "12.5", [101] = "0", [200] = "ON", [201] = "OFF" }, live);
 
-        var sw2 = JsonDocument.Parse((await Ok(c, "GetInfoWindowData", F("TID", "901", "OID", "2"))).GetRawText()).RootElement;
+        var sw2 = JsonDocument.Parse((await Ok(c, "GetInfoWindowData", Site.Form("TID", "901", "OID", "2"))).GetRawText()).RootElement;
         Assert.Equal(JsonValueKind.Null, sw2.GetProperty("RealtimeDataTable").ValueKind);
         Assert.Contains(sw2.GetProperty("OwnerInfo").EnumerateArray(), kv => kv.GetProperty("objValue").GetString() == "P1");
     }
@@ -85,8 +82,8 @@ public class MapTests
     public async Task InfoWindowOfUnknownClassAndClassWithoutTable()
     {
         var c = Site.Client();
-        Assert.StartsWith("設備類別碼(999)無效。", await Fails(c, "GetInfoWindowData", F("TID", "999", "OID", "1")));
-        var mark = await Ok(c, "GetInfoWindowData", F("TID", "902", "OID", "1"));
+        Assert.StartsWith("設備類別碼(999)無效。", await Fails(c, "GetInfoWindowData", Site.Form("TID", "999", "OID", "1")));
+        var mark = await Ok(c, "GetInfoWindowData", Site.Form("TID", "902", "OID", "1"));
         Assert.Equal("標示", mark.GetProperty("DEVICENAME").GetString());
         Assert.Equal("AB12", mark.GetProperty("FeederID").GetString());
         Assert.Empty(mark.GetProperty("BasicInfo").EnumerateArray());
@@ -95,7 +92,7 @@ public class MapTests
     [Fact]
     public async Task RealtimeDataOfUnknownCoordinateIsNull()
     {
-        var r = await Site.PostJson(Site.Client(), "/GisMap/GetEquipmentRealtimeData", F("MelvolioCoordinate", "NOPE"));
+        var r = await Site.PostJson(Site.Client(), "/GisMap/GetEquipmentRealtimeData", Site.Form("MelvolioCoordinate", "NOPE"));
         Assert.Equal("null", r.GetProperty("ProcessMessage").GetString());
     }
 
@@ -103,7 +100,7 @@ public class MapTests
     public async Task RightCheckAnswers()
     {
         async Task<string> Check(System.Net.Http.HttpClient c, string id) =>
-            (await Site.PostJson(c, "/GisMap/RightCheck", F("PermitID", id))).GetProperty("ProcessMessage").GetString();
+            (await Site.PostJson(c, "/GisMap/RightCheck", Site.Form("PermitID", id))).GetProperty("ProcessMessage").GetString();
         Assert.Equal("未登入", await Check(Site.Client(), "1"));
         var admin = await Site.LoggedIn();
         Assert.Equal("OK", await Check(admin, "1"));
@@ -113,21 +110,21 @@ public class MapTests
         Site.Sql("delete from userlist where user_id='rc_gone'");
         Assert.Equal("帳號無效", await Check(gone, "1"));
 
-        var multi = await Ok(admin, "RightCheck_Multi", F("PermitIDs", "1,5"));
+        var multi = await Ok(admin, "RightCheck_Multi", Site.Form("PermitIDs", "1,5"));
         Assert.Equal("OK", multi[0].GetProperty("PERMITFLAG").GetString());
         Assert.Equal("沒有權限", multi[1].GetProperty("PERMITFLAG").GetString());
-        Assert.Equal("權限代碼中混雜有非數字字元。", await Fails(admin, "RightCheck_Multi", F("PermitIDs", "1,a")));
+        Assert.Equal("權限代碼中混雜有非數字字元。", await Fails(admin, "RightCheck_Multi", Site.Form("PermitIDs", "1,a")));
     }
 
     [Fact]
     public async Task PowerRateOfBreakersAndFeederLines()
     {
         var c = Site.Client();
-        var breaker = await Ok(c, "GetPowerRate", F("JsonTmp_DVS", "[[108,1,99,0]]"));
+        var breaker = await Ok(c, "GetPowerRate", Site.Form("JsonTmp_DVS", "[[108,1,99,0]]"));
         Assert.Equal(150, breaker.GetProperty("MaxLoad").GetDouble());
         Assert.Equal(0, breaker.GetProperty("SectionLoad").GetDouble());
         // F0001 carries 30 V x 3 A and F0002 30 V x 1 A over sqrt(3); the section is the difference.
-        var both = await Ok(c, "GetPowerRate", F("JsonTmp_DVS", "[[108,1,99,0],[114,1,99,7],[114,2,-1,7]]"));
+        var both = await Ok(c, "GetPowerRate", Site.Form("JsonTmp_DVS", "[[108,1,99,0],[114,1,99,7],[114,2,-1,7]]"));
         Assert.Equal(150 + 90 / System.Math.Sqrt(3), both.GetProperty("MaxLoad").GetDouble(), 6);
         Assert.Equal(60 / System.Math.Sqrt(3), both.GetProperty("SectionLoad").GetDouble(), 6);
     }

@@ -14,9 +14,7 @@ namespace PostgreSqlEntityFramework
 @"<ProviderManifest Namespace=""PostgreSQL"" xmlns=""http://schemas.microsoft.com/ado/2006/04/edm/providermanifest"">
   <Types>
     <Type Name=""bool"" PrimitiveTypeKind=""Boolean"" />
-    <Type Name=""int2"" PrimitiveTypeKind=""Int16"" />
     <Type Name=""int4"" PrimitiveTypeKind=""Int32"" />
-    <Type Name=""int8"" PrimitiveTypeKind=""Int64"" />
     <Type Name=""float8"" PrimitiveTypeKind=""Double"" />
     <Type Name=""timestamp"" PrimitiveTypeKind=""DateTime"">
       <FacetDescriptions><Precision Minimum=""0"" Maximum=""6"" DefaultValue=""6"" Constant=""false"" /></FacetDescriptions>
@@ -51,9 +49,7 @@ namespace PostgreSqlEntityFramework
             switch (kind)
             {
                 case PrimitiveTypeKind.Boolean: return "bool";
-                case PrimitiveTypeKind.Int16: return "int2";
                 case PrimitiveTypeKind.Int32: return "int4";
-                case PrimitiveTypeKind.Int64: return "int8";
                 case PrimitiveTypeKind.Double: return "float8";
                 case PrimitiveTypeKind.DateTime: return "timestamp";
                 case PrimitiveTypeKind.String: return "text";

@@ -125,42 +125,22 @@ namespace PostgreSqlEntityFramework
                         Scope input = Bind(s.Input.VariableName, s.Input.Expression, out string from);
                         return new Rel { Sql = "SELECT * FROM " + from + OrderBy(s.SortOrder), Cols = input.Cols };
                     }
-                case DbExpressionKind.Skip:
-                    {
-                        DbSkipExpression s = (DbSkipExpression)e;
-                        Scope input = Bind(s.Input.VariableName, s.Input.Expression, out string from);
-                        return new Rel { Sql = "SELECT * FROM " + from + OrderBy(s.SortOrder) + " OFFSET " + Scalar(s.Count), Cols = input.Cols };
-                    }
                 case DbExpressionKind.Limit:
                     {
                         DbLimitExpression l = (DbLimitExpression)e;
                         Rel input = Relation(l.Argument);
                         return new Rel { Sql = "SELECT * FROM (" + input.Sql + ") AS " + NewAlias() + " LIMIT " + Scalar(l.Limit), Cols = input.Cols };
                     }
-                case DbExpressionKind.Distinct:
-                    {
-                        Rel input = Relation(((DbDistinctExpression)e).Argument);
-                        return new Rel { Sql = "SELECT DISTINCT * FROM (" + input.Sql + ") AS " + NewAlias(), Cols = input.Cols };
-                    }
                 case DbExpressionKind.InnerJoin:
                 case DbExpressionKind.LeftOuterJoin:
-                case DbExpressionKind.FullOuterJoin:
                     {
                         DbJoinExpression j = (DbJoinExpression)e;
                         Rel rel = new Rel();
                         List<string> items = new List<string>();
                         string left = JoinInput(j.Left, items, rel.Cols);
                         string right = JoinInput(j.Right, items, rel.Cols);
-                        string kind = e.ExpressionKind == DbExpressionKind.InnerJoin ? " INNER JOIN " : e.ExpressionKind == DbExpressionKind.LeftOuterJoin ? " LEFT OUTER JOIN " : " FULL OUTER JOIN ";
+                        string kind = e.ExpressionKind == DbExpressionKind.InnerJoin ? " INNER JOIN " : " LEFT OUTER JOIN ";
                         rel.Sql = "SELECT " + string.Join(", ", items) + " FROM " + left + kind + right + " ON " + Scalar(j.JoinCondition);
-                        return rel;
-                    }
-                case DbExpressionKind.CrossJoin:
-                    {
-                        Rel rel = new Rel();
-                        List<string> items = new List<string>();
-                        List<string> froms = ((DbCrossJoinExpression)e).Inputs.Select(i => JoinInput(i, items, rel.Cols)).ToList();
-                        rel.Sql = "SELECT " + string.Join(", ", items) + " FROM " + string.Join(" CROSS JOIN ", froms);
                         return rel;
                     }
                 case DbExpressionKind.GroupBy:
@@ -176,25 +156,6 @@ namespace PostgreSqlEntityFramework
                             items[i] = Column(items[i], row.Properties[i].Name, rel.Cols);
                         rel.Sql = "SELECT " + string.Join(", ", items) + " FROM " + from + (keys.Count > 0 ? " GROUP BY " + string.Join(", ", keys) : string.Empty);
                         return rel;
-                    }
-                case DbExpressionKind.NewInstance:
-                    {
-                        Rel rel = new Rel();
-                        rel.Sql = string.Join(" UNION ALL ", ((DbNewInstanceExpression)e).Arguments.Select(a =>
-                        {
-                            List<string> items = new List<string>();
-                            rel.Cols.Clear();
-                            columns = 0;
-                            Project(string.Empty, a, items, rel.Cols);
-                            return "SELECT " + string.Join(", ", items);
-                        }));
-                        return rel;
-                    }
-                case DbExpressionKind.UnionAll:
-                    {
-                        DbUnionAllExpression u = (DbUnionAllExpression)e;
-                        Rel left = Relation(u.Left);
-                        return new Rel { Sql = "(" + left.Sql + ") UNION ALL (" + Relation(u.Right).Sql + ")", Cols = left.Cols };
                     }
                 default:
                     throw new NotSupportedException("PostgreSQL stand-in: " + e.ExpressionKind);
@@ -282,12 +243,7 @@ namespace PostgreSqlEntityFramework
             string arg = (f.Distinct ? "DISTINCT " : string.Empty) + string.Join(", ", a.Arguments.Select(Scalar));
             switch (name)
             {
-                case "Count":
-                case "BigCount": return "COUNT(" + arg + ")" + (name == "Count" ? "::int4" : string.Empty);
-                case "Sum":
-                case "Max":
-                case "Min":
-                case "Avg": return name.ToUpperInvariant() + "(" + arg + ")";
+                case "Count": return "COUNT(" + arg + ")::int4";
                 default: throw new NotSupportedException("PostgreSQL stand-in: aggregate " + name);
             }
         }
@@ -309,31 +265,18 @@ namespace PostgreSqlEntityFramework
                         return Ref(scope, scope.Cols.First(c => c.Key == path).Value);
                     }
                 case DbExpressionKind.Equals: return Binary(e, " = ");
-                case DbExpressionKind.NotEquals: return Binary(e, " <> ");
-                case DbExpressionKind.LessThan: return Binary(e, " < ");
                 case DbExpressionKind.LessThanOrEquals: return Binary(e, " <= ");
                 case DbExpressionKind.GreaterThan: return Binary(e, " > ");
                 case DbExpressionKind.GreaterThanOrEquals: return Binary(e, " >= ");
                 case DbExpressionKind.And: return Binary(e, " AND ");
                 case DbExpressionKind.Or: return Binary(e, " OR ");
                 case DbExpressionKind.Plus: return Arithmetic(e, " + ");
-                case DbExpressionKind.Minus: return Arithmetic(e, " - ");
-                case DbExpressionKind.Multiply: return Arithmetic(e, " * ");
-                case DbExpressionKind.Divide: return Arithmetic(e, " / ");
-                case DbExpressionKind.Modulo: return Arithmetic(e, " % ");
-                case DbExpressionKind.UnaryMinus: return "(-" + Scalar(((DbArithmeticExpression)e).Arguments[0]) + ")";
-                case DbExpressionKind.Not: return "(NOT " + Scalar(((DbNotExpression)e).Argument) + ")";
                 case DbExpressionKind.IsNull: return "(" + Scalar(((DbIsNullExpression)e).Argument) + " IS NULL)";
                 case DbExpressionKind.Cast: return "CAST(" + Scalar(((DbCastExpression)e).Argument) + " AS " + TypeName(e.ResultType) + ")";
                 case DbExpressionKind.Case:
                     {
                         DbCaseExpression c = (DbCaseExpression)e;
                         return "(CASE" + string.Concat(c.When.Select((w, i) => " WHEN " + Scalar(w) + " THEN " + Scalar(c.Then[i]))) + " ELSE " + Scalar(c.Else) + " END)";
-                    }
-                case DbExpressionKind.Like:
-                    {
-                        DbLikeExpression l = (DbLikeExpression)e;
-                        return "(" + Scalar(l.Argument) + " LIKE " + Scalar(l.Pattern) + (l.Escape is DbNullExpression ? string.Empty : " ESCAPE " + Scalar(l.Escape)) + ")";
                     }
                 case DbExpressionKind.Function:
                     {
@@ -377,9 +320,7 @@ namespace PostgreSqlEntityFramework
             switch (((PrimitiveType)type.EdmType).PrimitiveTypeKind)
             {
                 case PrimitiveTypeKind.Boolean: return DbType.Boolean;
-                case PrimitiveTypeKind.Int16: return DbType.Int16;
                 case PrimitiveTypeKind.Int32: return DbType.Int32;
-                case PrimitiveTypeKind.Int64: return DbType.Int64;
                 case PrimitiveTypeKind.Double: return DbType.Double;
                 case PrimitiveTypeKind.DateTime: return DbType.DateTime;
                 default: return DbType.String;
