@@ -240,7 +240,7 @@ namespace PostgreSqlEntityFramework
         {
             DbFunctionAggregate f = (DbFunctionAggregate)a;
             string name = f.Function.Name;
-            string arg = (f.Distinct ? "DISTINCT " : string.Empty) + string.Join(", ", a.Arguments.Select(Scalar));
+            string arg = string.Join(", ", a.Arguments.Select(Scalar));
             switch (name)
             {
                 case "Count": return "COUNT(" + arg + ")::int4";
