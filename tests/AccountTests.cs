@@ -21,9 +21,9 @@ public class AccountTests
         Sql("delete from userlist where user_id='sys_gone'");
         foreach (var c in new[] { Client(), gone, await LoggedIn("sys_off", "x") })
         {
-            var r = await c.GetAsync("/System/Authority");
+            var r = await c.GetAsync("/System/Authority/2");
             Assert.Equal(HttpStatusCode.Found, r.StatusCode);
-            Assert.EndsWith("Home/Index", r.Headers.Location.OriginalString);
+            Assert.Equal("/Home/Index", r.Headers.Location.OriginalString);
         }
     }
 

@@ -18,7 +18,7 @@ namespace DALBERA.Controllers
             // back to the login page.
             if (string.IsNullOrEmpty((string)Session["CURRENTUSERID"]))
             {
-                return Redirect("../Home/Index");
+                return Redirect("~/Home/Index");
             }
             else
             {
@@ -37,7 +37,7 @@ namespace DALBERA.Controllers
         {
             if (string.IsNullOrEmpty((string)Session["CURRENTUSERID"]))
             {
-                return Redirect("../Home/Index");
+                return Redirect("~/Home/Index");
             }
             else
             {

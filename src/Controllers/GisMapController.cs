@@ -22,7 +22,7 @@ namespace DALBERA.Controllers
             if (string.IsNullOrEmpty(Session["CURRENTUSERID"] as string))
             {
                 NormalTextLog.Normal("目前登入者帳號不存在。");
-                return Redirect("../Home/Index");
+                return Redirect("~/Home/Index");
             }
             else
             {
@@ -53,7 +53,7 @@ namespace DALBERA.Controllers
             if (string.IsNullOrEmpty(Session["CURRENTUSERID"] as string))
             {
                 NormalTextLog.Normal("目前登入者帳號不存在。");
-                return Redirect("../Home/Index");
+                return Redirect("~/Home/Index");
             }
             else
             {

@@ -14,11 +14,13 @@ namespace DALBERA.Helpers
         /// <returns>已加密的字串</returns>
         public static string SHAEncrypt(string encrypt)
         {
-            // A new provider is created on every call and is not disposed.
-            System.Security.Cryptography.SHA256 s256 = new System.Security.Cryptography.SHA256CryptoServiceProvider();
-            // Encoding.Default is the machine's ANSI code page, so non-ASCII input can hash
-            // differently on servers with other locale settings; null input throws.
-            Byte[] s256Bytes = s256.ComputeHash(System.Text.Encoding.Default.GetBytes(encrypt));
+            Byte[] s256Bytes;
+            using (System.Security.Cryptography.SHA256 s256 = new System.Security.Cryptography.SHA256CryptoServiceProvider())
+            {
+                // Encoding.Default is the machine's ANSI code page, so non-ASCII input can hash
+                // differently on servers with other locale settings; null input throws.
+                s256Bytes = s256.ComputeHash(System.Text.Encoding.Default.GetBytes(encrypt));
+            }
 
             // A SHA-256 digest is 32 bytes, so the Base64 result is always 44 characters.
             return Convert.ToBase64String(s256Bytes);

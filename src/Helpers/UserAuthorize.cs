@@ -27,34 +27,35 @@ namespace DALBERA.Helpers
                     userid = "您的登入驗證已失效，請重新登入!";
                     // Redirect ends the response, and the return keeps base.OnActionExecuting from
                     // being reached, so the action is skipped.
-                    context.HttpContext.Response.Redirect("../Home/Index");
+                    context.HttpContext.Response.Redirect("~/Home/Index");
 
                     return;
                 }
                 else
                 {
-                    // A new context is opened per request and is not disposed here.
-                    SADMSDbContext db = new SADMSDbContext();
-                    var d = from a in db.Userlist
-                            where a.user_id == userid
-                            select new
-                            {
-                                a.user_id,
-                                a.user_status
-                            };
-                    //無資料
-                    if (d.Count() == 0)
+                    using (SADMSDbContext db = new SADMSDbContext())
                     {
-                        userid = "您的帳號不存在!";
-                        context.HttpContext.Response.Redirect("../Home/Index");
-                        return;
-                    }
-                    //帳號未啟用
-                    else if (d.First().user_status == 0)
-                    {
-                        userid = "您的帳號未啟用!";
-                        context.HttpContext.Response.Redirect("../Home/Index");
-                        return;
+                        var d = from a in db.Userlist
+                                where a.user_id == userid
+                                select new
+                                {
+                                    a.user_id,
+                                    a.user_status
+                                };
+                        //無資料
+                        if (d.Count() == 0)
+                        {
+                            userid = "您的帳號不存在!";
+                            context.HttpContext.Response.Redirect("~/Home/Index");
+                            return;
+                        }
+                        //帳號未啟用
+                        else if (d.First().user_status == 0)
+                        {
+                            userid = "您的帳號未啟用!";
+                            context.HttpContext.Response.Redirect("~/Home/Index");
+                            return;
+                        }
                     }
 
                 }
@@ -63,7 +64,7 @@ namespace DALBERA.Helpers
             catch (Exception e)
             {
                 userid = "您的登入驗證已失效，請重新登入!";
-                context.HttpContext.Response.Redirect("../Home/Index");
+                context.HttpContext.Response.Redirect("~/Home/Index");
                 return;
             }
             base.OnActionExecuting(context);
