@@ -71,11 +71,15 @@ public class MapTests
         Assert.Contains(sw1.GetProperty("BasicInfo").EnumerateArray(), kv => kv.GetProperty("strKey").GetString() == "名稱" && kv.GetProperty("objValue").GetString() == "SW1");
         Assert.Contains(sw1.GetProperty("OwnerInfo").EnumerateArray(), kv => kv.GetProperty("strKey").GetString() == "圖號座標" && kv.GetProperty("objValue").GetString() == "C1234");
         var live = sw1.GetProperty("RealtimeDataTable").EnumerateArray().ToDictionary(x => x.GetProperty("unikey").GetInt32(), x => x.GetProperty("datavalue").GetString());
-        Assert.Equal(new Dictionary<int, string> { [100] = "12.5", [101] = "0", [200] = "ON", [201] = "OFF" }, live);
+        Assert.Equal(new Dictionary<int, string> { [100] = "12.5", [101] = "0", [102] = "", [200] = "ON", [201] = "OFF" }, live);
 
         var sw2 = JsonDocument.Parse((await Ok(c, "GetInfoWindowData", Site.Form("TID", "901", "OID", "2"))).GetRawText()).RootElement;
         Assert.Equal(JsonValueKind.Null, sw2.GetProperty("RealtimeDataTable").ValueKind);
         Assert.Contains(sw2.GetProperty("OwnerInfo").EnumerateArray(), kv => kv.GetProperty("objValue").GetString() == "P1");
+
+        // Owners that are not found (a pole, a transformer with live readings) or not set: no owner info.
+        foreach (var oid in new[] { "5", "6", "7" })
+            Assert.Empty((await Ok(c, "GetInfoWindowData", Site.Form("TID", "901", "OID", oid))).GetProperty("OwnerInfo").EnumerateArray());
     }
 
     [Fact]

@@ -138,9 +138,9 @@ namespace DALBERA.Models
                 && ds.Tables["EquipmentInfo"].Columns.Contains("OWNERUFID"))
             {
                 // Reads Rows[0] without a row check, so an equipment ID missing from the detail
-                // table throws here. A null owner column makes Convert.ToInt32 return 0.
+                // table throws here. A null owner ID leaves OwnerID null, so no owner is looked up.
                 OwnerTypeClassCode = Convert.ToInt32(ds.Tables["EquipmentInfo"].Rows[0]["OWNERFSC"]);
-                OwnerID = Convert.ToInt32(ds.Tables["EquipmentInfo"].Rows[0]["OWNERUFID"]);
+                OwnerID = ds.Tables["EquipmentInfo"].Rows[0]["OWNERUFID"] == DBNull.Value ? (int?)null : Convert.ToInt32(ds.Tables["EquipmentInfo"].Rows[0]["OWNERUFID"]);
             }
 
 
@@ -172,7 +172,7 @@ namespace DALBERA.Models
                     NormalTextLog.Normal($"表格名稱={TABLENAME_OWNER},欄位名稱翻譯資訊查詢完成,共{ds.Tables["OwnerTranslation"].Rows.Count.ToString()}筆", null, "(System)");
 
                     // Only owner classes 407 and 411 get live readings attached.
-                    if (OwnerTypeClassCode.Value == 407 || OwnerTypeClassCode.Value == 411)//變壓器FLT要秀出實時值
+                    if ((OwnerTypeClassCode.Value == 407 || OwnerTypeClassCode.Value == 411) && ds.Tables["OwnerEquipmentInfo"].Rows.Count > 0)//變壓器FLT要秀出實時值
                     {
                         string strTPCLID = ds.Tables["OwnerEquipmentInfo"].Rows[0]["TPCLID"].ToString();
                         DataTable dtRealDTa = GetRealtimeData(strTPCLID, ref PSA);
@@ -211,7 +211,7 @@ namespace DALBERA.Models
             NormalTextLog.Normal($"轉換基本設備資訊的欄位名稱完畢。", null, "(System)");
             //轉換欄位名稱結束
 
-            if (ds.Tables.Contains("OwnerEquipmentInfo"))
+            if (ds.Tables.Contains("OwnerEquipmentInfo") && ds.Tables["OwnerEquipmentInfo"].Rows.Count > 0)
             {
                 NormalTextLog.Normal($"開始轉換擁有者設備資訊的欄位名稱......", null, "(System)");
 
@@ -354,8 +354,8 @@ namespace DALBERA.Models
                             DataRow[] dr = dtValue.Rows.Cast<DataRow>().
                             Where(x => x["TBL"].ToString() == TBL && x["UNIKEY"].ToString() == strUNIKEY).ToArray();
 
-                            // Every configured point must have a live row, or dr[0] throws.
-                            dtTableConfig.Rows[i]["DATAVALUE"] = dr[0]["DATAVALUE"].ToString();
+                            // A configured point with no live row keeps an empty value.
+                            dtTableConfig.Rows[i]["DATAVALUE"] = dr.Length > 0 ? dr[0]["DATAVALUE"].ToString() : string.Empty;
                             dtTableConfig.AcceptChanges();
                         }
 

@@ -28,23 +28,25 @@ namespace DALBERA.Models
             {
                 await Task.Run(async () =>
                 {
-                    var conn = new NpgsqlConnection(connString);
-                    await conn.OpenAsync();
-                    // The handler is attached before LISTEN so that the first notification raised
-                    // by Wait already has a receiver.
-                    conn.Notification += async (o, e) =>
+                    using (var conn = new NpgsqlConnection(connString))
                     {
-                        // The length passed is a byte count, not a character count; for example,
-                        // "é" becomes 2 bytes.
-                        byte[] bs = Encoding.UTF8.GetBytes(e.Payload);
-                        await Message(bs, bs.Length);
-                    };
-                    using (var cmd = new NpgsqlCommand($"LISTEN {notification};", conn))
-                        cmd.ExecuteNonQuery();
-                    // Wait blocks until a notification arrives and raises it. Only an exception
-                    // ends this loop, which then lands in the catch.
-                    while (true)
-                        conn.Wait();
+                        await conn.OpenAsync();
+                        // The handler is attached before LISTEN so that the first notification raised
+                        // by Wait already has a receiver.
+                        conn.Notification += async (o, e) =>
+                        {
+                            // The length passed is a byte count, not a character count; for example,
+                            // "é" becomes 2 bytes.
+                            byte[] bs = Encoding.UTF8.GetBytes(e.Payload);
+                            await Message(bs, bs.Length);
+                        };
+                        using (var cmd = new NpgsqlCommand($"LISTEN {notification};", conn))
+                            cmd.ExecuteNonQuery();
+                        // Wait blocks until a notification arrives and raises it. Only an exception
+                        // ends this loop, which then lands in the catch.
+                        while (true)
+                            conn.Wait();
+                    }
                 });
             }
             catch (Exception ex)

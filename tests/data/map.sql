@@ -10,7 +10,8 @@ DELETE FROM connectivity WHERE fsc IN (108, 901, 902);
 INSERT INTO connectivity VALUES (901, 1, 300000, 2700000, 501), (901, 2, 300100, 2700100, 501), (902, 1, 1, 2, 501), (108, 1, 0, 0, 502);
 DROP TABLE IF EXISTS t_switch, t_transformer, t_pole, t_breaker, t_feederline, "fsc-901-c0";
 CREATE TABLE t_switch (ufid int, name text, ownerfsc int, ownerufid int, tpclid text);
-INSERT INTO t_switch VALUES (1, 'SW1', 407, 1, NULL), (2, 'SW2', 903, 1, NULL), (3, 'SW3', 0, 0, 'F0001'), (4, 'SW4', 0, 0, 'F0002');
+INSERT INTO t_switch VALUES (1, 'SW1', 407, 1, NULL), (2, 'SW2', 903, 1, NULL), (3, 'SW3', 0, 0, 'F0001'), (4, 'SW4', 0, 0, 'F0002'),
+  (5, 'SW5', 903, 0, NULL), (6, 'SW6', 407, 0, NULL), (7, 'SW7', 903, NULL, NULL);
 CREATE TABLE t_transformer (ufid int, tpclid text);
 INSERT INTO t_transformer VALUES (1, 'C1234');
 CREATE TABLE t_pole (ufid int, polename text);
