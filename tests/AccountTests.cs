@@ -73,6 +73,7 @@ public class AccountTests
 
         var none = await LoggedIn("sys_none", "x");
         Assert.Equal("權限不足", (await PostJson(none, "/System/ModifyAccountDetail", edit)).GetProperty("message").GetString());
+        Assert.Equal("權限不足", (await GetJson(none, "/System/GetAccountDetail/admin")).GetProperty("message").GetString());
     }
 
     [Fact]
@@ -96,6 +97,7 @@ public class AccountTests
         var none = await LoggedIn("sys_none", "x");
         Assert.Equal("權限不足", (await PostJson(none, "/System/ModifyAuthGroupDetail", edit)).GetProperty("message").GetString());
         Assert.Equal("權限不足", (await PostJson(none, "/System/DeleteAuthGroup/" + id)).GetProperty("message").GetString());
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync("/System/DeleteAuthGroup/" + id)).StatusCode);
         Assert.True((await PostJson(admin, "/System/DeleteAuthGroup/" + id)).GetProperty("flag").GetBoolean());
         Assert.Equal(0L, Scalar("select count(*) from groupright where group_id=" + id));
         Assert.Equal("", (await GetJson(admin, "/System/GetAuthDetail/" + id)).GetProperty("group_name").GetString());

@@ -24,7 +24,7 @@ public class FeederTests
             Cells(await c.GetStringAsync("/System/EquipHistoryPartialView?feedName=HF01&equipType=Di")));
         Assert.Equal(new[] { "HF01|H0001|400|站H|H0001|A相電流|42.5|Ai" },
             Cells(await c.GetStringAsync("/System/EquipHistoryPartialView?coordinate=H0001&equipType=Ai")));
-        Assert.Equal(new[] { "1|Di", "0|Di", "42.5|Ai" },
+        Assert.Equal(new[] { "投入|Di", "復歸|Di", "42.5|Ai" },
             Cells(await c.GetStringAsync("/System/EquipHistoryPartialView?feedName=HF01&equipType=All")).Select(r => string.Join("|", r.Split('|').Skip(6))));
         Assert.Empty(Cells(await c.GetStringAsync("/System/EquipHistoryPartialView?equipType=Di")));
         Assert.Contains("<h1>設備歷史資料</h1>", await c.GetStringAsync("/System/EquipHistory"));

@@ -131,6 +131,9 @@ public class MapTests
         var both = await Ok(c, "GetPowerRate", Site.Form("JsonTmp_DVS", "[[108,1,99,0],[114,1,99,7],[114,2,-1,7]]"));
         Assert.Equal(150 + 90 / System.Math.Sqrt(3), both.GetProperty("MaxLoad").GetDouble(), 6);
         Assert.Equal(60 / System.Math.Sqrt(3), both.GetProperty("SectionLoad").GetDouble(), 6);
+        // A breaker whose feeder has no CASTINFO_FEED row, and a breaker and a feeder line found nowhere: no load.
+        foreach (var dvs in new[] { "[[108,2,99,0]]", "[[108,99,99,0]]", "[[114,99,99,7]]" })
+            Assert.Equal(0, (await Ok(c, "GetPowerRate", Site.Form("JsonTmp_DVS", dvs))).GetProperty("MaxLoad").GetDouble());
     }
 
     [Fact]
@@ -144,6 +147,12 @@ public class MapTests
 
         Site.Sql("insert into changeinfo values ('CB 1 CD34', 'CB ON/OFF', '偵測:切開'), ('F0003-S01', 'SW', '偵測:OFF'), ('F0003-S01', 'SW', '偵測:ON')");
         var r = (await Site.GetJson(c, "/GisMap/GetPowerRateV2"))[0];
+        // The calculation gives its connections back: more calls open no more of them.
+        long Open() => (long)Site.Scalar("select count(*) from pg_stat_activity where datname='sadms'");
+        long open = Open();
+        await Site.GetJson(c, "/GisMap/GetPowerRateV2");
+        await Site.GetJson(c, "/GisMap/GetPowerRateV2");
+        Assert.Equal(open, Open());
         Site.Sql("delete from changeinfo");
         var feeders = r.GetProperty("feederpowerratearray").EnumerateArray().ToDictionary(x => x.GetProperty("feedername").GetString(), x => x.GetProperty("feederpowerrate").GetDouble());
         // CB CD34: (10 + 20 + 30) A x 2 V; FTU F0003 loop S01: 3 x 10 V x 2 A over sqrt(3).

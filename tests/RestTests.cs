@@ -53,5 +53,8 @@ public class RestTests
         await Send(c, "PATCH", "/REST/UpdateFilterCondition", Form("logic", logic.ToString(), "logicdelete", "false"));
         Assert.Equal(true, Scalar("select filter_status from filterlist where filter_sname=$1", estab));
         Sql($"delete from filterlist where filter_sname='{estab}'");
+
+        var unknown = new System.Net.Http.HttpRequestMessage(new System.Net.Http.HttpMethod("PATCH"), "/REST/UpdateFilterCondition") { Content = new System.Net.Http.FormUrlEncodedContent(Form("logic", "0", "scenario", "訊息篩選")) };
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, (await c.SendAsync(unknown)).StatusCode);
     }
 }

@@ -193,7 +193,7 @@ namespace DALBERA.Controllers
             }
             catch (Exception ex)
             {
-                return Json(ex.Message, JsonRequestBehavior.AllowGet);
+                return Json(new { flag = false, message = ex.Message }, JsonRequestBehavior.AllowGet);
             }
         }
 
@@ -258,6 +258,7 @@ namespace DALBERA.Controllers
             }
             catch (Exception ex)
             {
+                Response.StatusCode = 500;
                 return Json(ex.ToString(), JsonRequestBehavior.AllowGet);
             }
         }
@@ -313,6 +314,7 @@ namespace DALBERA.Controllers
             }
             catch (Exception ex)
             {
+                Response.StatusCode = 500;
                 return Json(ex.ToString(), JsonRequestBehavior.AllowGet);
             }
         }
@@ -451,6 +453,7 @@ namespace DALBERA.Controllers
             }
             catch (Exception ex)
             {
+                Response.StatusCode = 500;
                 return Json(ex.ToString(), JsonRequestBehavior.AllowGet);
             }
         }
@@ -623,7 +626,7 @@ namespace DALBERA.Controllers
                     wb.SaveAs(stream);
                     stream.Seek(0, SeekOrigin.Begin);
 
-                    return File(stream.ToArray(), "application/vnd.ms-excel", "狀態估測_" + datetime.ToString("yyyyMMddHHmmss") + ".xlsx");
+                    return File(stream.ToArray(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", "狀態估測_" + datetime.ToString("yyyyMMddHHmmss") + ".xlsx");
                 }
 
             }
@@ -690,7 +693,7 @@ namespace DALBERA.Controllers
                     wb.SaveAs(stream);
                     stream.Seek(0, SeekOrigin.Begin);
 
-                    return File(stream.ToArray(), "application/vnd.ms-excel", "饋線監控系統告警篩選" + "(" + f.EquipName + ")" +
+                    return File(stream.ToArray(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", "饋線監控系統告警篩選" + "(" + f.EquipName + ")" +
                         datetime.ToString("yyyyMMddHHmmss") + ".xlsx");
                 }
 

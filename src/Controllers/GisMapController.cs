@@ -414,15 +414,15 @@ namespace DALBERA.Controllers
         [HttpPost]
         public ActionResult GetGroupedInfoWindowData(string Json2DIntArray)
         {
-            int[,] _Json2DIntArray = JsonConvert.DeserializeObject<int[,]>(Json2DIntArray);
-            List<string> tmp = new List<string>();
-            for (int i = 0; i < _Json2DIntArray.GetLength(0); i++)
-            {
-                tmp.Add("(" + _Json2DIntArray[i, 0] + "," + _Json2DIntArray[i, 1] + ")");
-            }
-            NormalTextLog.Normal("收到的TID,OID組合：" + string.Join("&", tmp));
             try
             {
+                int[,] _Json2DIntArray = JsonConvert.DeserializeObject<int[,]>(Json2DIntArray);
+                List<string> tmp = new List<string>();
+                for (int i = 0; i < _Json2DIntArray.GetLength(0); i++)
+                {
+                    tmp.Add("(" + _Json2DIntArray[i, 0] + "," + _Json2DIntArray[i, 1] + ")");
+                }
+                NormalTextLog.Normal("收到的TID,OID組合：" + string.Join("&", tmp));
                 return Json(new FlagValue()
                 {
                     ProcessFlag = true,
@@ -598,139 +598,147 @@ namespace DALBERA.Controllers
         {
             string result = string.Empty;
             PostgreSqlAccess PSA = null;
-            PSA = new PostgreSqlAccess(ConfigurationManager.AppSettings["PGSQLConnection"]);
-            PostgreSqlCommand CMD = new PostgreSqlCommand("select codetxt1 from ftulist where tpclid = @tpclid");
-            CMD.AddParameter("@tpclid",tpclid);
-            if(PSA.ExecuteQuery(CMD).Rows.Count != 0)
-                result = PSA.ExecuteQuery(CMD).Rows[0]["codetxt1"].ToString();
-            return result;
+            try
+            {
+                PSA = new PostgreSqlAccess(ConfigurationManager.AppSettings["PGSQLConnection"]);
+                PostgreSqlCommand CMD = new PostgreSqlCommand("select codetxt1 from ftulist where tpclid = @tpclid");
+                CMD.AddParameter("@tpclid",tpclid);
+                if(PSA.ExecuteQuery(CMD).Rows.Count != 0)
+                    result = PSA.ExecuteQuery(CMD).Rows[0]["codetxt1"].ToString();
+                return result;
+            }
+            finally { if (PSA != null)PSA.Dispose(); }
         }
 
         public double loadCalulator(string eqName,string loopid)
         {
             PostgreSqlAccess PSA = null;
             double result = 0;
-            PSA = new PostgreSqlAccess(ConfigurationManager.AppSettings["PGSQLConnection"]);
-            if(eqName.Length == 4)
+            try
             {
-                PostgreSqlCommand CMD_AIAMPR = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select ai_ampr from fcbi where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
-                CMD_AIAMPR.AddParameter("@eqName",eqName);
-                double aiampr = Convert.ToDouble(PSA.ExecuteQuery(CMD_AIAMPR).Rows[0]["datavalue"].ToString());
-                
-                PostgreSqlCommand CMD_AIAMPS = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select ai_amps from fcbi where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
-                CMD_AIAMPS.AddParameter("@eqName",eqName);
-                double aiamps = Convert.ToDouble(PSA.ExecuteQuery(CMD_AIAMPS).Rows[0]["datavalue"].ToString());
-
-                PostgreSqlCommand CMD_AIAMPT = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select ai_ampt from fcbi where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
-                CMD_AIAMPT.AddParameter("@eqName",eqName);
-                double aiampt = Convert.ToDouble(PSA.ExecuteQuery(CMD_AIAMPT).Rows[0]["datavalue"].ToString());
-
-                PostgreSqlCommand CMD_FCBV = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select \"AI_Volt\" from fcbv where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
-                CMD_FCBV.AddParameter("@eqName",eqName);
-                double fcbv = Convert.ToDouble(PSA.ExecuteQuery(CMD_FCBV).Rows[0]["datavalue"].ToString());
-
-                result = Math.Round((aiampr + aiamps + aiampt) * fcbv,2);
-            }
-            else
-            {
-                PostgreSqlCommand CMD_switchno = new PostgreSqlCommand("select switchno from castinfo_ftu where coordinate = @eqName");
-                CMD_switchno.AddParameter("@eqName",eqName);
-                int ftutype = (PSA.ExecuteQuery(CMD_switchno).Rows[0]["switchno"].ToString()).Length > 3 ? 4 : 2;
-                if(ftutype == 2)
+                PSA = new PostgreSqlAccess(ConfigurationManager.AppSettings["PGSQLConnection"]);
+                if(eqName.Length == 4)
                 {
-                    List<string> _col = new List<string>(){"左側幹線電壓(Va1)","左側幹線電壓(Vb1)","左側幹線電壓(Vc1)","A相電流","B相電流","C相電流"};
-                    double l_va1=0,l_vb1=0,l_vc1=0,l_a=0,l_b=0,l_c=0;
-                    for(int i=0;i<_col.Count;i++)
-                    {
-                        string _point = _col[i];
-                        PostgreSqlCommand CMD = new PostgreSqlCommand("select datavalue from public.ai_record where unikey in (select unikey from public.configai where equipname like @eqName and pointname = @pointname) and datavalue != 0 order by time desc limit 1");
-                        CMD.AddParameter("@eqName", "%" + eqName + "%");
-                        CMD.AddParameter("@pointname", _point);
-                        DataTable tmp_DT = PSA.ExecuteQuery(CMD);
-                        switch(_point)
-                        {
-                            case "左側幹線電壓(Va1)":
-                                l_va1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左側幹線電壓(Vb1)":
-                                l_vb1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左側幹線電壓(Vc1)":
-                                l_vc1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "A相電流":
-                                l_a = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "B相電流":
-                                l_b = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "C相電流":
-                                l_c = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                        }
-                    }
-                    result = Math.Round(((l_va1 * l_a) + (l_vb1 * l_b) + (l_vc1 * l_c)) / Math.Sqrt(3),2);
+                    PostgreSqlCommand CMD_AIAMPR = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select ai_ampr from fcbi where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
+                    CMD_AIAMPR.AddParameter("@eqName",eqName);
+                    double aiampr = Convert.ToDouble(PSA.ExecuteQuery(CMD_AIAMPR).Rows[0]["datavalue"].ToString());
+                
+                    PostgreSqlCommand CMD_AIAMPS = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select ai_amps from fcbi where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
+                    CMD_AIAMPS.AddParameter("@eqName",eqName);
+                    double aiamps = Convert.ToDouble(PSA.ExecuteQuery(CMD_AIAMPS).Rows[0]["datavalue"].ToString());
+
+                    PostgreSqlCommand CMD_AIAMPT = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select ai_ampt from fcbi where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
+                    CMD_AIAMPT.AddParameter("@eqName",eqName);
+                    double aiampt = Convert.ToDouble(PSA.ExecuteQuery(CMD_AIAMPT).Rows[0]["datavalue"].ToString());
+
+                    PostgreSqlCommand CMD_FCBV = new PostgreSqlCommand("select datavalue from public.ai_record where unikey::text in (select \"AI_Volt\" from fcbv where nickname = @eqName) and datavalue != 0 order by time desc limit 1");
+                    CMD_FCBV.AddParameter("@eqName",eqName);
+                    double fcbv = Convert.ToDouble(PSA.ExecuteQuery(CMD_FCBV).Rows[0]["datavalue"].ToString());
+
+                    result = Math.Round((aiampr + aiamps + aiampt) * fcbv,2);
                 }
                 else
                 {
-                    List<string> _col = new List<string>(){"左路幹線電壓(Va1)","左路幹線電壓(Vb1)","左路幹線電壓(Vc1)","右路幹線電壓(Va2)","右路幹線電壓(Vb2)","右路幹線電壓(Vc2)","左路幹線A相電流","左路幹線B相電流","左路幹線C相電流","右路幹線A相電流","右路幹線B相電流","右路幹線C相電流"};
-                    double l_va1=0,l_vb1=0,l_vc1=0,r_va1=0,r_vb1=0,r_vc1=0,l_a=0,l_b=0,l_c=0,r_a=0,r_b=0,r_c=0;
-                    for(int i=0;i<_col.Count;i++)
+                    PostgreSqlCommand CMD_switchno = new PostgreSqlCommand("select switchno from castinfo_ftu where coordinate = @eqName");
+                    CMD_switchno.AddParameter("@eqName",eqName);
+                    int ftutype = (PSA.ExecuteQuery(CMD_switchno).Rows[0]["switchno"].ToString()).Length > 3 ? 4 : 2;
+                    if(ftutype == 2)
                     {
-                        string _point = _col[i];
-                        PostgreSqlCommand CMD = new PostgreSqlCommand("select datavalue from public.ai_record where unikey in (select unikey from public.configai where equipname like @eqName and pointname = @pointname) and datavalue != 0 order by time desc limit 1");
-                        CMD.AddParameter("@eqName", "%" + eqName + "%");
-                        CMD.AddParameter("@pointname", _point);
-                        DataTable tmp_DT = PSA.ExecuteQuery(CMD);
-                        switch(_point)
+                        List<string> _col = new List<string>(){"左側幹線電壓(Va1)","左側幹線電壓(Vb1)","左側幹線電壓(Vc1)","A相電流","B相電流","C相電流"};
+                        double l_va1=0,l_vb1=0,l_vc1=0,l_a=0,l_b=0,l_c=0;
+                        for(int i=0;i<_col.Count;i++)
                         {
-                            case "左路幹線電壓(Va1)":
-                                l_va1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左路幹線電壓(Vb1)" :
-                                l_vb1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左路幹線電壓(Vc1)" :
-                                l_vc1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "右路幹線電壓(Va2)" :
-                                r_va1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "右路幹線電壓(Vb2)" :
-                                r_vb1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "右路幹線電壓(Vc2)" :
-                                r_vc1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左路幹線A相電流":
-                                l_a = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左路幹線B相電流":
-                                l_b = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "左路幹線C相電流":
-                                l_c = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "右路幹線A相電流":
-                                r_a = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "右路幹線B相電流":
-                                r_b = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
-                            case "右路幹線C相電流":
-                                r_c = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
-                                break;
+                            string _point = _col[i];
+                            PostgreSqlCommand CMD = new PostgreSqlCommand("select datavalue from public.ai_record where unikey in (select unikey from public.configai where equipname like @eqName and pointname = @pointname) and datavalue != 0 order by time desc limit 1");
+                            CMD.AddParameter("@eqName", "%" + eqName + "%");
+                            CMD.AddParameter("@pointname", _point);
+                            DataTable tmp_DT = PSA.ExecuteQuery(CMD);
+                            switch(_point)
+                            {
+                                case "左側幹線電壓(Va1)":
+                                    l_va1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左側幹線電壓(Vb1)":
+                                    l_vb1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左側幹線電壓(Vc1)":
+                                    l_vc1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "A相電流":
+                                    l_a = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "B相電流":
+                                    l_b = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "C相電流":
+                                    l_c = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                            }
                         }
+                        result = Math.Round(((l_va1 * l_a) + (l_vb1 * l_b) + (l_vc1 * l_c)) / Math.Sqrt(3),2);
                     }
-                    double l_power = Math.Round(((l_va1 * l_a) + (l_vb1 * l_b) + (l_vc1 * l_c)) / Math.Sqrt(3),2);
-                    double r_power = Math.Round(((r_va1 * r_a) + (r_vb1 * r_b) + (r_vc1 * r_c)) / Math.Sqrt(3),2);
-                    if(loopid == "S01")
-                        result = l_power;
-                    else if(loopid == "S04")
-                        result = r_power;
+                    else
+                    {
+                        List<string> _col = new List<string>(){"左路幹線電壓(Va1)","左路幹線電壓(Vb1)","左路幹線電壓(Vc1)","右路幹線電壓(Va2)","右路幹線電壓(Vb2)","右路幹線電壓(Vc2)","左路幹線A相電流","左路幹線B相電流","左路幹線C相電流","右路幹線A相電流","右路幹線B相電流","右路幹線C相電流"};
+                        double l_va1=0,l_vb1=0,l_vc1=0,r_va1=0,r_vb1=0,r_vc1=0,l_a=0,l_b=0,l_c=0,r_a=0,r_b=0,r_c=0;
+                        for(int i=0;i<_col.Count;i++)
+                        {
+                            string _point = _col[i];
+                            PostgreSqlCommand CMD = new PostgreSqlCommand("select datavalue from public.ai_record where unikey in (select unikey from public.configai where equipname like @eqName and pointname = @pointname) and datavalue != 0 order by time desc limit 1");
+                            CMD.AddParameter("@eqName", "%" + eqName + "%");
+                            CMD.AddParameter("@pointname", _point);
+                            DataTable tmp_DT = PSA.ExecuteQuery(CMD);
+                            switch(_point)
+                            {
+                                case "左路幹線電壓(Va1)":
+                                    l_va1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左路幹線電壓(Vb1)" :
+                                    l_vb1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左路幹線電壓(Vc1)" :
+                                    l_vc1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "右路幹線電壓(Va2)" :
+                                    r_va1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "右路幹線電壓(Vb2)" :
+                                    r_vb1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "右路幹線電壓(Vc2)" :
+                                    r_vc1 = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左路幹線A相電流":
+                                    l_a = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左路幹線B相電流":
+                                    l_b = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "左路幹線C相電流":
+                                    l_c = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "右路幹線A相電流":
+                                    r_a = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "右路幹線B相電流":
+                                    r_b = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                                case "右路幹線C相電流":
+                                    r_c = Convert.ToDouble(tmp_DT.Rows[0]["datavalue"].ToString());
+                                    break;
+                            }
+                        }
+                        double l_power = Math.Round(((l_va1 * l_a) + (l_vb1 * l_b) + (l_vc1 * l_c)) / Math.Sqrt(3),2);
+                        double r_power = Math.Round(((r_va1 * r_a) + (r_vb1 * r_b) + (r_vc1 * r_c)) / Math.Sqrt(3),2);
+                        if(loopid == "S01")
+                            result = l_power;
+                        else if(loopid == "S04")
+                            result = r_power;
+                    }
                 }
+                return result;
             }
-            return result;
+            finally { if (PSA != null)PSA.Dispose(); }
         }
 
         [HttpPost]
@@ -768,7 +776,7 @@ namespace DALBERA.Controllers
                     PostgreSqlCommand SearchFSC108CMD = new PostgreSqlCommand("select FSC,UFID,FDR1 from CONNECTIVITY where" + string.Join("or", SearchFSC108CMD_List));
                     DataTable FSC108Table = PSA.ExecuteQuery(SearchFSC108CMD);
                     //在CONNECTIVITY撈到的饋線變電所結果，直接轉換成代號
-                    PostgreSqlCommand SearchTPCLIDCMD = new PostgreSqlCommand("select CODENUM,CODETXT from CODELIST where CODENUM in(" + string.Join(",", FSC108Table.Rows.Cast<DataRow>().Select(dr => dr["FDR1"].ToString())) + ")");
+                    PostgreSqlCommand SearchTPCLIDCMD = new PostgreSqlCommand("select CODENUM,CODETXT from CODELIST where CODENUM in(" + string.Join(",", FSC108Table.Rows.Cast<DataRow>().Select(dr => dr["FDR1"].ToString()).DefaultIfEmpty("null")) + ")");
                     DataTable TPCLIDTable = PSA.ExecuteQuery(SearchTPCLIDCMD);
                     FSC108Table.Columns.Add("CODETXT", typeof(string));
                     for (int i = 0; i < FSC108Table.Rows.Count; i++)
@@ -782,7 +790,7 @@ namespace DALBERA.Controllers
                     #region Step 2.2:查詢該饋變號的設備分類與饋線顯示屬性
 
                     string[] TPCLIDArray = TPCLIDTable.Rows.Cast<DataRow>().Select(dr => dr["CODETXT"].ToString()).Distinct().ToArray();
-                    PostgreSqlCommand SearchCastInfoFeedCMD = new PostgreSqlCommand("select NICKNAME,EQUIPNAME from CASTINFO_FEED where NICKNAME in(" + string.Join(",", TPCLIDArray.Select((x, n) => "@NICKNAME" + n)) + ")");
+                    PostgreSqlCommand SearchCastInfoFeedCMD = new PostgreSqlCommand("select NICKNAME,EQUIPNAME from CASTINFO_FEED where NICKNAME in(" + string.Join(",", TPCLIDArray.Select((x, n) => "@NICKNAME" + n).DefaultIfEmpty("null")) + ")");
                     for (int p = 0; p < TPCLIDArray.Length; p++)
                     {
                         SearchCastInfoFeedCMD.AddParameter("@NICKNAME" + p, TPCLIDArray[p]);
@@ -802,7 +810,7 @@ namespace DALBERA.Controllers
                     #region Step 2.3:查詢FSC000108下的所有開關且於該饋線名稱下的斷路器SE_FSC為何的資料進來加總此停電區段所需的下游負載總量
 
                     string[] _EqTPCLID = CastInfoFeedTable.Rows.Cast<DataRow>().Select(x => x["EQUIPNAME"].ToString()).ToArray();
-                    string CAWhere = string.Join("or", _EqTPCLID.Select((x, n) => "(CA.EQUIPNAME like @EQUIPNAME" + n + ")"));
+                    string CAWhere = string.Join("or", _EqTPCLID.Select((x, n) => "(CA.EQUIPNAME like @EQUIPNAME" + n + ")").DefaultIfEmpty("false"));
                     PostgreSqlCommand SearchPowerCMD = new PostgreSqlCommand("select CA.EQUIPNAME,CA.UNIKEY,RA.DATAVALUE from (SELECT unikey,max(datavalue)AS datavalue FROM ai_record GROUP BY unikey) RA left join PUBLIC.CONFIGAI CA on RA.UNIKEY=CA.UNIKEY where (" + CAWhere + ")and CA.POINTNAME like '%瓦%'");
                     for (int p = 0; p < _EqTPCLID.Length; p++)
                     {
@@ -854,7 +862,7 @@ namespace DALBERA.Controllers
                     DataTable FSC114Table = PSA.ExecuteQuery(SearchFSC114CMD);
                     //饋線會跨類別,依不同類別查詢
                     string[] _FSCArray = FSC114Table.Rows.Cast<DataRow>().Select(datarow => datarow["OWNERFSC"].ToString()).Distinct().ToArray();
-                    PostgreSqlCommand SearchFSCLookupCMD = new PostgreSqlCommand("select FSC,TABLENAME from FSCLOOKUP where FSC in(" + string.Join(",", _FSCArray) + ")");
+                    PostgreSqlCommand SearchFSCLookupCMD = new PostgreSqlCommand("select FSC,TABLENAME from FSCLOOKUP where FSC in(" + string.Join(",", _FSCArray.DefaultIfEmpty("null")) + ")");
                     DataTable FSCLookupTable = PSA.ExecuteQuery(SearchFSCLookupCMD);
                     List<string> _FSC114_SWT = new List<string>();
                     foreach (DataRow dr in FSCLookupTable.Rows)
@@ -865,7 +873,7 @@ namespace DALBERA.Controllers
                     }
 
                     //查詢該類別為斷路器且具有TPCLID者
-                    string TPCLIDFilterFSC114SWT = "select tx.FSC,tx.UFID,tx.TPCLID from(" + string.Join("union", _FSC114_SWT) + ")tx where tx.TPCLID in(select distinct TPCLID from CASTINFO_FTU)";
+                    string TPCLIDFilterFSC114SWT = "select tx.FSC,tx.UFID,tx.TPCLID from(" + string.Join("union", _FSC114_SWT.DefaultIfEmpty("(select 0 as FSC,0 as UFID,'' as TPCLID where false)")) + ")tx where tx.TPCLID in(select distinct TPCLID from CASTINFO_FTU)";
                     //併入ufid與該斷路器的tpclid
                     string FSC114FilterWithSWTSQL = "select t1.FEEDERLINE,t1.UFID,t1.OWNERFSC,t1.OWNERUFID,t2.TPCLID from(" + string.Join("union", FSC114_Region) + ")t1 inner join (" + TPCLIDFilterFSC114SWT + ")t2 on t1.OWNERFSC=t2.FSC and t1.OWNERUFID=t2.UFID";
                     PostgreSqlCommand FSC114FilterWithSWTCMD = new PostgreSqlCommand(FSC114FilterWithSWTSQL);
@@ -1086,11 +1094,14 @@ namespace DALBERA.Controllers
         {
             PostgreSqlAccess PSA = new PostgreSqlAccess(ConfigurationManager.AppSettings["PGSQLConnection"]);
             List<string> Result = new List<string>();
-            for (int i = 0; i < TIDOIDArray.GetLength(0); i++)
+            try
             {
-                Result.Add(GetEquipmentInfo(TIDOIDArray[i, 0], TIDOIDArray[i, 1], ref PSA));
+                for (int i = 0; i < TIDOIDArray.GetLength(0); i++)
+                {
+                    Result.Add(GetEquipmentInfo(TIDOIDArray[i, 0], TIDOIDArray[i, 1], ref PSA));
+                }
             }
-            PSA.Dispose();
+            finally { PSA.Dispose(); }
             return Result.ToArray();
         }
 

@@ -38,8 +38,9 @@ namespace DALBERA.Controllers
 
             PostgreSqlAccess _pgdb =
                 new PostgreSqlAccess(ConfigurationManager.AppSettings["PGSQLConnection"]);
-            SHA256 md5 = new SHA256CryptoServiceProvider();//建立一個SHA256物件
-            string encryptedPwd = Convert.ToBase64String(md5.ComputeHash(Encoding.Default.GetBytes(loginuserdata.UserPassword)));
+            string encryptedPwd;
+            using (SHA256 md5 = new SHA256CryptoServiceProvider())//建立一個SHA256物件
+                encryptedPwd = Convert.ToBase64String(md5.ComputeHash(Encoding.Default.GetBytes(loginuserdata.UserPassword)));
             LOG.NormalTextLog.Normal(loginuserdata.UserID, null, "(System)");
             var queryCmd = new PostgreSqlCommand(@"select SNO,USER_NAME from USERLIST where USER_ID=@USERID and USER_PWD=@PWD");
             queryCmd.AddParameter("@USERID", loginuserdata.UserID);

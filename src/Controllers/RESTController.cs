@@ -116,7 +116,7 @@ namespace DALBERA.Controllers
 
         //新增篩選條件
         [HttpPost]
-        public JsonResult InsertFilterCondition(MsgfilterModels r)
+        public ActionResult InsertFilterCondition(MsgfilterModels r)
         {
             SADMSDbContext db = new SADMSDbContext();
 
@@ -165,6 +165,7 @@ namespace DALBERA.Controllers
                     logicdelete = false
                 };
             }
+            else return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest);
 
             db.Msgfilter.Add(I);
             db.SaveChanges();
@@ -174,23 +175,26 @@ namespace DALBERA.Controllers
 
         //修改篩選條件
         [HttpPatch]
-        public JsonResult UpdateFilterCondition(MsgfilterModels r)
+        public ActionResult UpdateFilterCondition(MsgfilterModels r)
         {
             SADMSDbContext db = new SADMSDbContext();
 
             var change = db.Msgfilter.Where(s => s.logic == r.logic).FirstOrDefault();
+            if (change == null) return HttpNotFound();
 
             if (string.IsNullOrEmpty(r.scenario))
             {
-                if (r.logicdelete != null) change.logicdelete = r.logicdelete;
-
-                using (SADMSDbContext filter = new SADMSDbContext())
+                if (r.logicdelete != null)
                 {
-                    filter.FILTERLIST.Where(x => x.filter_logic == r.logic).ToList().ForEach(a =>
+                    change.logicdelete = r.logicdelete;
+                    using (SADMSDbContext filter = new SADMSDbContext())
                     {
-                        a.filter_status = (r.logicdelete == true) ? false : true;
-                    });
-                    filter.SaveChanges();
+                        filter.FILTERLIST.Where(x => x.filter_logic == r.logic).ToList().ForEach(a =>
+                        {
+                            a.filter_status = (r.logicdelete == true) ? false : true;
+                        });
+                        filter.SaveChanges();
+                    }
                 }
 
                 db.SaveChanges();

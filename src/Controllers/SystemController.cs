@@ -85,6 +85,8 @@ namespace DALBERA.Controllers
 
         public JsonResult GetAccountDetail(string id)
         {
+            if (!fList.Contains(1))
+                return jsonRtnManager.JsonErrorReturn("權限不足");
             List<Account> list = new List<Account>();
 
             //撈清單資料
@@ -288,6 +290,7 @@ namespace DALBERA.Controllers
             }
         }
 
+        [HttpPost]
         public JsonResult DeleteAuthGroup(string id)
         {
             if (fList.Contains(2))
@@ -489,7 +492,9 @@ namespace DALBERA.Controllers
                                            a.sitename,
                                            a.equipname,
                                            a.pointname,
-                                           b.datavalue
+                                           b.datavalue,
+                                           a.statuson,
+                                           a.statusoff
                                        };
                         foreach (var q2 in configdi.ToList())
                         {
@@ -501,7 +506,7 @@ namespace DALBERA.Controllers
                                 SiteName = q2.sitename,
                                 EquipName = q2.equipname,
                                 PointName = q2.pointname,
-                                DataValue = q2.datavalue,
+                                DataValue = q2.datavalue == 1 ? q2.statuson : q2.statusoff,
                                 EquipType = "Di"
                             });
                         }
@@ -655,7 +660,7 @@ namespace DALBERA.Controllers
                         workbook.SaveAs(stream);
                         stream.Seek(0, SeekOrigin.Begin);
                         return File(stream.ToArray(),
-                        "application/vnd.ms-excel",
+                        "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet",
                         string.Format("設備歷史資料({0}){1}.xlsx", s.unikey, datetime.ToString("yyyyMMddHHmmss")));
                     }
                 }

@@ -7,7 +7,7 @@ INSERT INTO codelist VALUES (501, 'AB12'), (502, 'CD34');
 DELETE FROM substation WHERE engname = 'AB';
 INSERT INTO substation VALUES ('S-AB', 'AB');
 DELETE FROM connectivity WHERE fsc IN (108, 901, 902);
-INSERT INTO connectivity VALUES (901, 1, 300000, 2700000, 501), (901, 2, 300100, 2700100, 501), (902, 1, 1, 2, 501), (108, 1, 0, 0, 502);
+INSERT INTO connectivity VALUES (901, 1, 300000, 2700000, 501), (901, 2, 300100, 2700100, 501), (902, 1, 1, 2, 501), (108, 1, 0, 0, 502), (108, 2, 0, 0, 501);
 DROP TABLE IF EXISTS t_switch, t_transformer, t_pole, t_breaker, t_feederline, "fsc-901-c0";
 CREATE TABLE t_switch (ufid int, name text, ownerfsc int, ownerufid int, tpclid text);
 INSERT INTO t_switch VALUES (1, 'SW1', 407, 1, NULL), (2, 'SW2', 903, 1, NULL), (3, 'SW3', 0, 0, 'F0001'), (4, 'SW4', 0, 0, 'F0002'),
