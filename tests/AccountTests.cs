@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Xunit;
 using static Site;
 
-// UserAuthorize, J9 user action log, J12 accounts and J13 group rights, on tests/data/system.sql.
+// UserAuthorize, the user action log, accounts and group rights, on tests/data/system.sql.
 public class AccountTests
 {
     public AccountTests() { TestData.Load("system.sql"); }

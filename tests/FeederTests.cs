@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 using Xunit;
 using static Site;
 
-// J14 equipment history and J15-J19 feeder pages, state estimation, filters, alert settings and
-// alerts, on tests/data/system.sql.
+// Equipment history and the feeder pages, state estimation, filters, alert settings and alerts,
+// on tests/data/system.sql.
 public class FeederTests
 {
     public FeederTests() { TestData.Load("system.sql"); }

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Xunit;
 
-// J11 live push: what can run on Mono (no websocket support in its System.Web).
+// Live push: what can run on Mono (no websocket support in its System.Web).
 public class LivePushTests
 {
     [Fact]

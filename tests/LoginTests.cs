@@ -3,7 +3,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Xunit;
 
-// J1 login/logout and J2 map page.
+// Login/logout and the map page.
 public class LoginTests
 {
     static long Records(string user, int record) =>

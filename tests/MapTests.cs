@@ -4,7 +4,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Xunit;
 
-// J3-J8 and J10: the map page's JSON actions on the data of tests/data/map.sql and map-maria.sql.
+// The map page's JSON actions on the data of tests/data/map.sql and map-maria.sql.
 public class MapTests
 {
     public MapTests() { TestData.Load("map.sql"); TestData.Load("map-maria.sql"); }

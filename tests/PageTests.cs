@@ -2,7 +2,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Xunit;
 
-// J21 conversion pages and J22 chart and message pages.
+// Conversion pages, chart and message pages.
 public class PageTests
 {
     [Fact]

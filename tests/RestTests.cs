@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Xunit;
 using static Site;
 
-// J20 REST settings and message filter rules, on tests/data/system.sql.
+// REST settings and message filter rules, on tests/data/system.sql.
 public class RestTests
 {
     public RestTests() { TestData.Load("system.sql"); }

@@ -1,4 +1,4 @@
--- Test data of J6/J7: the FTU C1234 (S3: AI 100-114, DI 200-223) with its configured points and live values (none for AI 102).
+-- Test data of the equipment info window and FTU live data: the FTU C1234 (S3: AI 100-114, DI 200-223) with its configured points and live values (none for AI 102).
 DELETE FROM ftucf.CastInfo_Ftu WHERE COORDINATE = 'C1234';
 INSERT INTO ftucf.CastInfo_Ftu VALUES ('C1234', 'AB12', 'S3', 100, 200);
 DELETE FROM ftucf.ConfigAi WHERE UNIKEY BETWEEN 100 AND 114;

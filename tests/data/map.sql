@@ -1,4 +1,4 @@
--- Test data of the map page jobs (J3-J8, J10): equipment classes and tables, feeders, alerts, loads.
+-- Test data of the map page jobs: equipment classes and tables, feeders, alerts, loads.
 DELETE FROM fsclookup WHERE fsc IN (108, 114, 407, 901, 902, 903);
 INSERT INTO fsclookup VALUES (9108, 108, '斷路器', 't_breaker', 1), (9114, 114, '饋線', 't_feederline', 1),
   (9407, 407, '變壓器', 't_transformer', 0), (9901, 901, '開關', 't_switch', 1), (9902, 902, '標示', '', 0), (9903, 903, '電桿', 't_pole', 0);

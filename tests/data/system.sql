@@ -1,4 +1,4 @@
--- Test data of the System, Feeder and REST jobs (J9, J12-J20). Password of the accounts: x.
+-- Test data of the System, Feeder and REST jobs. Password of the accounts: x.
 DELETE FROM userlist WHERE user_id LIKE 'sys_%';
 DELETE FROM groupright WHERE group_id IN (SELECT group_id FROM grouplist WHERE group_name LIKE 'sys_%');
 DELETE FROM grouplist WHERE group_name LIKE 'sys_%';
