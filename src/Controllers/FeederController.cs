@@ -180,7 +180,7 @@ namespace DALBERA.Controllers
             try
             {
                 List<int> powerList = UserAuthorityTool.GetFeederAuth();
-                if (powerList.Contains(6))
+                if (powerList.Contains((int)FeederAuthority.FeederIndexEdit))
                 {
                     SADMSDbContext db = new SADMSDbContext();
                     var update = db.FILTERLIST.Where(s => s.filter_status == true && s.filter_id == id).FirstOrDefault();

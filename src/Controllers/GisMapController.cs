@@ -251,7 +251,7 @@ namespace DALBERA.Controllers
                     List<string> Messages = new List<string>();
                     string[] splitPermitIDs = PermitIDs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     int iTemp = -1;
-                    if (splitPermitIDs.Cast<string>().Where(x => !int.TryParse(x, out iTemp)).Count() > 0)
+                    if (splitPermitIDs.Where(x => !int.TryParse(x, out iTemp)).Count() > 0)
                     {
                         return Json(new FlagValue()
                         {
@@ -259,7 +259,7 @@ namespace DALBERA.Controllers
                             ProcessMessage = "權限代碼中混雜有非數字字元。"
                         });
                     }
-                    int[] _PermitIDs = splitPermitIDs.Cast<string>().Select(x => int.Parse(x)).ToArray();
+                    int[] _PermitIDs = splitPermitIDs.Select(x => int.Parse(x)).ToArray();
                     foreach (int i in _PermitIDs)
                     {
                         Messages.Add("{\"PERMITID\":" + i + ",\"PERMITFLAG\":\"" + RightCheck_Single(i, ref PSA) + "\"}");

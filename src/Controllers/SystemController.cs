@@ -79,13 +79,13 @@ namespace DALBERA.Controllers
             groupList = groupList.TrimEnd('#');
             ViewData["Grouplist"] = groupList;
             //編輯權限檢查
-            ViewData["EditAuth"] = fList.Contains(1) ? "y" : "n";
+            ViewData["EditAuth"] = fList.Contains((int)SystemAuthority.SystemAccountMaEdit) ? "y" : "n";
             return list;
         }
 
         public JsonResult GetAccountDetail(string id)
         {
-            if (!fList.Contains(1))
+            if (!fList.Contains((int)SystemAuthority.SystemAccountMaEdit))
                 return jsonRtnManager.JsonErrorReturn("權限不足");
             List<Account> list = new List<Account>();
 
@@ -111,7 +111,7 @@ namespace DALBERA.Controllers
         {
             try
             {
-                if (fList.Contains(1))
+                if (fList.Contains((int)SystemAuthority.SystemAccountMaEdit))
                 {
                     IQueryable<Userlist> q = _db.Userlist.Where(x => x.user_id == userlist.user_id);
                     if (q.Count() == 0)
@@ -182,7 +182,7 @@ namespace DALBERA.Controllers
             }
             ViewData["hasmanlist"] = hasMainList;
             //編輯權限檢查
-            ViewData["EditAuth"] = fList.Contains(2) ? "y" : "n";
+            ViewData["EditAuth"] = fList.Contains((int)SystemAuthority.SystemAuthGroupMaEdit) ? "y" : "n";
             return PartialView(GetPagination(g, 5, id));
         }
 
@@ -221,7 +221,7 @@ namespace DALBERA.Controllers
         {
             try
             {
-                if (fList.Contains(2))
+                if (fList.Contains((int)SystemAuthority.SystemAuthGroupMaEdit))
                 {
                     string group_name = authgroup.Count() == 0 ? "" : authgroup.First().group_name.ToString();
                     if (type == "新增群組")   //新增
@@ -293,7 +293,7 @@ namespace DALBERA.Controllers
         [HttpPost]
         public JsonResult DeleteAuthGroup(string id)
         {
-            if (fList.Contains(2))
+            if (fList.Contains((int)SystemAuthority.SystemAuthGroupMaEdit))
             {
                 if (!string.IsNullOrEmpty(id))
                 {
@@ -539,7 +539,7 @@ namespace DALBERA.Controllers
                     }
                 }
             }
-            ViewData["EditAuth"] = fList.Contains(4) ? "y" : "n";
+            ViewData["EditAuth"] = fList.Contains((int)SystemAuthority.SystemEquipHistoryEdit) ? "y" : "n";
             return list;
         }
 
